@@ -37,12 +37,11 @@ namespace EyeBro
         }
 
         /// <summary>
-        /// Empty set used when no file exists yet; it always takes symbol index zero, so its saves
-        /// go to file 00.
+        /// Empty set used when no file exists yet; its saves go to its own symbol index's file.
         /// </summary>
-        private SymbolSet(string symbolDirectory)
+        private SymbolSet(string symbolDirectory, int symbolIndex)
         {
-            _symbolIndex = 0;
+            _symbolIndex = symbolIndex;
             instances = new List<Symbol>();
             instanceIndex = 0;
             // The directory is static, so constructing any set redirects where every set's Save
@@ -82,7 +81,7 @@ namespace EyeBro
         public static SymbolSet GetSymbol2(int index, string symbolDirectory)
         {
             if (symbols[index] == null)
-                symbols[index] = new SymbolSet(symbolDirectory);
+                symbols[index] = new SymbolSet(symbolDirectory, index);
             return symbols[index];
         }
 

@@ -19,6 +19,26 @@ namespace EyeBro
         public int AlertAudioIndex { get; set; }
     }
 
+    public enum AlertOperator
+    {
+        LessThan,
+        GreaterThan,
+        EqualTo,
+        LessThanOrEqualTo,
+        GreaterThanOrEqualTo
+    }
+
+    public enum AlertType
+    {
+        Audio,
+        Visual,
+        AudioVisual
+    }
+
+    public enum AlertRepeat
+    {
+    }
+
     public class Boundary
     {
         public int Start { get; set; }
