@@ -52,16 +52,16 @@ namespace Rainbow.NeuralNetworks
 namespace Rainbow.NeuralNetworks.Backpropagation
 {
     /// <summary>
-    /// A layer of neurons, each with a bias, and the connectors that join it to the layers before
-    /// and after it.
+    /// A layer of neurons, each with a bias, and the connector that joins it to the next layer.
     /// </summary>
     [Serializable]
     public abstract class Layer
     {
-        internal readonly double[] Outputs;
-        internal readonly double[] Biases;
-        internal BackpropagationConnector SourceConnector;
-        internal BackpropagationConnector TargetConnector;
+        // Properties, so that their fields are private: BinaryFormatter then names them alike on
+        // .NET and on .NET Framework.
+        internal double[] Outputs { get; }
+        internal double[] Biases { get; }
+        internal BackpropagationConnector TargetConnector { get; set; }
 
         protected Layer(int neuronCount)
         {
@@ -117,7 +117,6 @@ namespace Rainbow.NeuralNetworks.Backpropagation
             Target = target;
             Weights = new double[source.NeuronCount, target.NeuronCount];
             source.TargetConnector = this;
-            target.SourceConnector = this;
         }
     }
 
