@@ -101,8 +101,11 @@ namespace EyeBro
             finally
             {
                 // GetHbitmap creates a GDI object that the garbage collector does not free, so it
-                // is deleted even on failure; deleting IntPtr.Zero is harmless.
+                // is deleted even on failure; deleting IntPtr.Zero is harmless. The bitmap source
+                // holds its own copy, so the Graphics and Bitmap are released too.
                 DeleteObject(hBitmap);
+                g.Dispose();
+                bmp.Dispose();
             }
             return bitmapSource;
         }

@@ -88,9 +88,8 @@ namespace EyeBro
                     }
                     catch (Exception)
                     {
-                        // A write failure stops all remaining pairs silently, leaving later
-                        // network files stale or absent.
-                        return;
+                        // A write failure stops all remaining pairs and is passed on to the caller.
+                        throw;
                     }
                     k++;
                 }

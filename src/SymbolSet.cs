@@ -43,7 +43,7 @@ namespace EyeBro
         {
             _symbolIndex = symbolIndex;
             instances = new List<Symbol>();
-            instanceIndex = 0;
+            instanceIndex = -1;
             // The directory is static, so constructing any set redirects where every set's Save
             // and Path point.
             _symbolDirectory = symbolDirectory;

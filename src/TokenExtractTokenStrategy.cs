@@ -92,10 +92,12 @@ namespace EyeBro
         public string ParseNumber(BitmapSource bmpSource, int characterSize, int colorVarianceMax, double thresholdNone, double thresholdFuzzy)
         {
             var symbols = GetSymbols(bmpSource, characterSize, colorVarianceMax, thresholdNone, thresholdFuzzy);
-            // The background is recomputed from the original capture because GetSymbols may have
-            // inverted its own copy.
+            // The background is recomputed from the original capture and inverted as GetSymbols
+            // inverted its cells, so that a black background is not a black reference.
             var tpl = PixelArrayHelpers.GetColors(BitmapSourceHelper.GetPixels(bmpSource), colorVarianceMax);
             var backgroundColor = tpl.Item1;
+            if (backgroundColor.GetInputValue_flat() < tpl.Item2.GetInputValue_flat())
+                backgroundColor = new BitmapSourceHelper.PixelColor(255, 255 - backgroundColor.Red, 255 - backgroundColor.Green, 255 - backgroundColor.Blue);
             var numberString = "";
             foreach (var smbl in symbols)
             {

@@ -100,6 +100,10 @@ namespace EyeBro
         /// </summary>
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
+            // With neither channel checked OK does nothing, so no alert without a channel is kept.
+            if (chkAudio.IsChecked != true && chkVisual.IsChecked != true)
+                return;
+
             switch (cmbOperator.SelectedIndex)
             {
                 case 0:

@@ -44,6 +44,7 @@ namespace EyeBro.Tests
                     }
                 }
             }
+            Assert.ThrowsAny<IOException>(() => SymbolNetwork.Train(35, SymbolStore.SymbolDirectory, Path.Combine(SymbolStore.Folder, "Missing", "Networks")));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
@@ -14,8 +15,10 @@ namespace EyeBro.Tests
         {
             var file = SymbolStore.SymbolDirectory + "\\07.rcs";
             var others = Directory.GetFiles(SymbolStore.Folder).Where(f => f != file).ToDictionary(f => f, File.ReadAllBytes);
+            // Empties the cache slot, so GetSymbol2 makes a new empty set whatever ran before.
+            ((SymbolSet[])typeof(SymbolSet).GetField("symbols", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[7] = null;
             var set = SymbolSet.GetSymbol2(7, SymbolStore.SymbolDirectory);
-            set.RemoveAll();
+            set.RemoveCurrentInstance();
             var a = new Symbol(SymbolStore.Cell((x, y) => x == 1));
             var b = new Symbol(SymbolStore.Cell((x, y) => x == 2));
             var c = new Symbol(SymbolStore.Cell((x, y) => x == 3));
