@@ -2,8 +2,8 @@ using System;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows;
-using Rainbow.NeuralNetworks;
-using Rainbow.NeuralNetworks.Backpropagation;
+using NeuronDotNet.Core;
+using NeuronDotNet.Core.Backpropagation;
 
 namespace EyeBro
 {

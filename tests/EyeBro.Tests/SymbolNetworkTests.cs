@@ -1,6 +1,6 @@
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
-using Rainbow.NeuralNetworks;
+using NeuronDotNet.Core;
 using Xunit;
 
 namespace EyeBro.Tests

@@ -1,12 +1,13 @@
-// Stand-in for the outside neural-network library Rainbow.NeuralNetworks, which no package registry
-// serves. Own code, written from SymbolNetwork's calls and holding only the members that it calls:
-// a feed-forward network of a linear input layer and sigmoid layers, trained by backpropagation of
-// the squared error. Everything is [Serializable], since networks are saved with BinaryFormatter.
+// Stand-in for NeuronDotNet.Core, the outside neural-network library that SymbolNetwork names and
+// that no package registry serves. Own code, written from SymbolNetwork's calls and holding only the
+// members that it calls: a feed-forward network of a linear input layer and sigmoid layers, trained
+// by backpropagation of the squared error. Everything is [Serializable], since networks are saved
+// with BinaryFormatter.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Rainbow.NeuralNetworks
+namespace NeuronDotNet.Core
 {
     public interface INetwork
     {
@@ -49,7 +50,7 @@ namespace Rainbow.NeuralNetworks
     }
 }
 
-namespace Rainbow.NeuralNetworks.Backpropagation
+namespace NeuronDotNet.Core.Backpropagation
 {
     /// <summary>
     /// A layer of neurons, each with a bias, and the connector that joins it to the next layer.
