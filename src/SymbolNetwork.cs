@@ -23,7 +23,6 @@ namespace EyeBro
             // Network files are named by pair indices into this table, so its order must match the
             // saved networks and SymbolSet indices.
             var count = symbols.Length;
-            var k = 0;
             for (int i = 0; i < count; i++)
             {
                 for (int j = i+1; j < count; j++)
@@ -56,7 +55,7 @@ namespace EyeBro
                     var epochs = 35;
                     // Captured once, so samples appended below are not rechecked within the same
                     // round.
-                    var count2 = trainingSet.TrainingSampleCount;
+                    var sampleCount = trainingSet.TrainingSampleCount;
                     // Retrains from scratch with doubled epochs, 35, 70, 140 and so on, until
                     // every sample is separated or cycles is exceeded.
                     while (!done && epochs <= cycles)
@@ -64,7 +63,7 @@ namespace EyeBro
                         network.Initialize();
                         network.Learn(trainingSet, epochs);
                         done = true;
-                        for (int l = 0; l < count2; l++)
+                        for (int l = 0; l < sampleCount; l++)
                         {
                             var res = network.Run(trainingSet[l].InputVector);
                             // A sample passes only when the correct output leads by at least 0.4;
@@ -78,20 +77,11 @@ namespace EyeBro
                         }
                         epochs *= 2;
                     }
-                    try
+                    using (Stream outputStream = File.Open($@"{networkDirectory}\{i:00}{j:00}.ndn", FileMode.Create))
                     {
-                        using (Stream outputStream = File.Open($@"{networkDirectory}\{i:00}{j:00}.ndn", FileMode.Create))
-                        {
-                            var serializer = new BinaryFormatter();
-                            serializer.Serialize(outputStream, network);
-                        }
+                        var serializer = new BinaryFormatter();
+                        serializer.Serialize(outputStream, network);
                     }
-                    catch (Exception)
-                    {
-                        // A write failure stops all remaining pairs and is passed on to the caller.
-                        throw;
-                    }
-                    k++;
                 }
             }
         }
@@ -105,14 +95,14 @@ namespace EyeBro
             var winner = 0;
             var match = 1;
             var confidence = 0.0;
-            while (match < 12)
+            while (match < symbols.Length)
             {
                 try
                 {
-                    using (Stream input1 = File.Open($@"{networkDirectory}\{winner:00}{match:00}.ndn", FileMode.Open))
+                    using (Stream inputStream = File.Open($@"{networkDirectory}\{winner:00}{match:00}.ndn", FileMode.Open))
                     {
                         var deserializer = new BinaryFormatter();
-                        var network = (INetwork) deserializer.Deserialize(input1);
+                        var network = (INetwork) deserializer.Deserialize(inputStream);
                         var results = network.Run(input);
                         if (results[1] > results[0])
                         {
