@@ -127,7 +127,7 @@ namespace EyeBro
         private bool SanityCheck(string value)
         {
             // True for every string except those ending in two commas.
-            return value.EndsWith(",,") ? false : true;
+            return !value.EndsWith(",,");
         }
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
@@ -180,7 +180,7 @@ namespace EyeBro
                 default:
                     break;
             }
-            SoundPlayer simpleSound = new SoundPlayer(AppDomain.CurrentDomain.BaseDirectory + @"\Sounds" + @"\Alarm01.wav");
+            SoundPlayer simpleSound = new SoundPlayer(AppDomain.CurrentDomain.BaseDirectory + AUDIOPATH + @"\Alarm01.wav");
             switch (alert.Type)
             {
                 case AlertType.Audio:
@@ -200,7 +200,7 @@ namespace EyeBro
         }
         private void DoAlerts()
         {
-            SoundPlayer simpleSound = new SoundPlayer(AppDomain.CurrentDomain.BaseDirectory + @"\Sounds" + @"\Alarm01.wav");
+            SoundPlayer simpleSound = new SoundPlayer(AppDomain.CurrentDomain.BaseDirectory + AUDIOPATH + @"\Alarm01.wav");
             simpleSound.Play();
             _timer.Stop();
         }
