@@ -14,25 +14,25 @@ namespace EyeBro
         public List<Boundary> DetectBoundaries(BitmapSource bmpSource, int colorVariance)
         {
             var pixels = BitmapSourceHelper.GetPixels(bmpSource);
-            var backgroundColor = PixelArrayHelpers.GetColors(pixels, colorVariance).Item1;
-            return PixelArrayHelpers.DetectTokenBoundariesUsingColor(pixels, backgroundColor, colorVariance);
+            var textColor = PixelArrayHelpers.GetColors(pixels, colorVariance).Item1;
+            return PixelArrayHelpers.DetectTokenBoundariesUsingColor(pixels, textColor, colorVariance);
         }
         public List<BitmapSourceHelper.PixelColor[,]> GetSymbols(BitmapSource bmpSource, int characterSize, int colorVarianceMax, double thresholdNone, double thresholdFuzzy)
         {
             var symbols = new List<BitmapSourceHelper.PixelColor[,]>();// 1 dimension: characters, 2 dimensions: pixel of symbol
             var pixels = BitmapSourceHelper.GetPixels(bmpSource);
-            var tpl = PixelArrayHelpers.GetColors(pixels, colorVarianceMax);
-            var backgroundColor = tpl.Item1;
-            var foregroundColor = tpl.Item2;
-            var tokenBoundaries = PixelArrayHelpers.DetectTokenBoundariesUsingColor(pixels, backgroundColor, colorVarianceMax);
-            var textBounds = PixelArrayHelpers.DetectTextBoundsUsingColor(pixels, backgroundColor, colorVarianceMax);
-            var textTop = PixelArrayHelpers.DetectTextTopUsingColor(pixels, backgroundColor, colorVarianceMax);
+            var colors = PixelArrayHelpers.GetColors(pixels, colorVarianceMax);
+            var textColor = colors.Item1;
+            var backgroundColor = colors.Item2;
+            var tokenBoundaries = PixelArrayHelpers.DetectTokenBoundariesUsingColor(pixels, textColor, colorVarianceMax);
+            var textBounds = PixelArrayHelpers.DetectTextBoundsUsingColor(pixels, textColor, colorVarianceMax);
+            var textTop = PixelArrayHelpers.DetectTextTopUsingColor(pixels, textColor, colorVarianceMax);
             // A negative top means no text was found; clamping avoids a negative crop origin.
             if(textTop < 0)
                 textTop = 0;
-            // Light text on a dark background is inverted and made monochrome so characters match
-            // the dark-on-light training samples.
-            if (backgroundColor.GetInputValue_flat() < foregroundColor.GetInputValue_flat())
+            // Dark text on a light background is inverted and made monochrome, so characters are
+            // light on dark like the black cells they are copied into.
+            if (textColor.GetInputValue_flat() < backgroundColor.GetInputValue_flat())
             {
                 PixelArrayHelpers.SetInvert(pixels);
                 PixelArrayHelpers.SetMonochrome(pixels, 70);
@@ -53,11 +53,11 @@ namespace EyeBro
                     var ratio = 12d / croppedPixelArray.GetLength(1);
                     var newWidth = (int)(croppedPixelArray.GetLength(0) * ratio);
                     var resizedPixelArray = PixelArrayHelpers.ResizePixelArray(croppedPixelArray, newWidth, 12);
-                    var newWidth2 = resizedPixelArray.GetLength(0);
+                    var resizedWidth = resizedPixelArray.GetLength(0);
                     // The character is centred horizontally; a glyph wider than characterSize
                     // throws and aborts the read.
-                    var remainder = characterSize - newWidth2;
-                    if (characterSize - newWidth2 < 0)
+                    var remainder = characterSize - resizedWidth;
+                    if (remainder < 0)
                     {
                         throw new NotImplementedException();
                     }
@@ -65,7 +65,7 @@ namespace EyeBro
                     // The cell is filled with opaque black before the glyph is copied in, which
                     // sets the padding colour.
                     var theCharacter = PixelArrayHelpers.CreatePixelArray(new BitmapSourceHelper.PixelColor(255, 0, 0, 0), 12, 12);
-                    PixelArrayHelpers.CopyPixelArray(resizedPixelArray, theCharacter, zeroLeft - 1, 0, newWidth2, 12);
+                    PixelArrayHelpers.CopyPixelArray(resizedPixelArray, theCharacter, zeroLeft - 1, 0, resizedWidth, 12);
                     symbols.Add(theCharacter);
                 }
             }
@@ -76,7 +76,7 @@ namespace EyeBro
                     var left = tokenBoundaries[i].End;
                     var width = tokenBoundaries[i + 1].Start - tokenBoundaries[i].End;
                     var remainder = characterSize - width;
-                    if (characterSize - width < 0)
+                    if (remainder < 0)
                     {
                         throw new NotImplementedException();
                     }
@@ -92,14 +92,14 @@ namespace EyeBro
         public string ParseNumber(BitmapSource bmpSource, int characterSize, int colorVarianceMax, double thresholdNone, double thresholdFuzzy)
         {
             var symbols = GetSymbols(bmpSource, characterSize, colorVarianceMax, thresholdNone, thresholdFuzzy);
-            // The background is recomputed from the original capture and inverted as GetSymbols
-            // inverted its cells, so that a black background is not a black reference.
-            var tpl = PixelArrayHelpers.GetColors(BitmapSourceHelper.GetPixels(bmpSource), colorVarianceMax);
-            var backgroundColor = tpl.Item1;
-            if (backgroundColor.GetInputValue_flat() < tpl.Item2.GetInputValue_flat())
-                backgroundColor = new BitmapSourceHelper.PixelColor(255, 255 - backgroundColor.Red, 255 - backgroundColor.Green, 255 - backgroundColor.Blue);
+            // The text colour is recomputed from the original capture and inverted as GetSymbols
+            // inverted its cells, so that black text is not a black reference.
+            var colors = PixelArrayHelpers.GetColors(BitmapSourceHelper.GetPixels(bmpSource), colorVarianceMax);
+            var textColor = colors.Item1;
+            if (textColor.GetInputValue_flat() < colors.Item2.GetInputValue_flat())
+                textColor = new BitmapSourceHelper.PixelColor(255, 255 - textColor.Red, 255 - textColor.Green, 255 - textColor.Blue);
             var numberString = "";
-            foreach (var smbl in symbols)
+            foreach (var symbol in symbols)
             {
                 var values = new double[characterSize * characterSize];
                 var k = 0;
@@ -109,7 +109,7 @@ namespace EyeBro
                     {
                         // Same [x, y] indexing as GetEquivalentVector, so the flattened order
                         // matches training.
-                        values[k++] = smbl[x, y].GetInputValueRelativeTo(backgroundColor);
+                        values[k++] = symbol[x, y].GetInputValueRelativeTo(textColor);
                     }
                 }
                 var targetMatrix = MatrixHelpers.GetThresholdNormalizedVector(values, thresholdNone, thresholdFuzzy);
