@@ -14,7 +14,7 @@ namespace EyeBro
     public static class BitmapSourceHelper
     {
         [DllImport("gdi32.dll")]
-        public static extern bool DeleteObject(IntPtr onj);
+        public static extern bool DeleteObject(IntPtr hObject);
 
         public static BitmapFrame CreateResizedImage(ImageSource source, int width, int height, int margin)
         {
@@ -171,7 +171,7 @@ namespace EyeBro
                 }
                 else if (aRGBString.Length == 6) // Only RGB value available
                 {
-                    Alpha = (byte)255;
+                    Alpha = 255;
                     Red = byte.Parse(aRGBString.Substring(0, 2), NumberStyles.HexNumber);
                     Green = byte.Parse(aRGBString.Substring(2, 2), NumberStyles.HexNumber);
                     Blue = byte.Parse(aRGBString.Substring(4, 2), NumberStyles.HexNumber);

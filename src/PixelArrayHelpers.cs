@@ -536,7 +536,7 @@ namespace EyeBro
                     var pixelColor = use_average ?
                           (byte)((c.Red + c.Green + c.Blue) / 3) :
                           (byte)((0.299 * c.Red) + (0.587 * c.Green) + (0.114 * c.Blue));
-                    backUp[i, j] = new BitmapSourceHelper.PixelColor(255, (byte)pixelColor, (byte)pixelColor, (byte)pixelColor);
+                    backUp[i, j] = new BitmapSourceHelper.PixelColor(255, pixelColor, pixelColor, pixelColor);
                 }
             }
             return backUp;
@@ -644,10 +644,8 @@ namespace EyeBro
             var backgroundColor = new BitmapSourceHelper.PixelColor(backgroundColorHex);
             var color = new BitmapSourceHelper.PixelColor();
             var found = false;
-            var loops = 0;
             foreach (var item in histogram)
             {
-                loops++;
                 var pixelColor = new BitmapSourceHelper.PixelColor(item.Key);
                 // The foreground is the most frequent color that lies outside the variation
                 // threshold of the background. If none exists, this throws.
@@ -677,28 +675,26 @@ namespace EyeBro
             var histogram = GetColorHistogram(pca).OrderByDescending(v => v.Value);
             var backgroundColorHex = histogram.First().Key;
             var backgroundColorPixel = new BitmapSourceHelper.PixelColor(backgroundColorHex);
-            var colorHex = new BitmapSourceHelper.PixelColor();
-            var loops = 0;
+            var foregroundColor = new BitmapSourceHelper.PixelColor();
             double topDistance = 0;
             foreach (var item in histogram)
             {
-                loops++;
                 var pixelColor = new BitmapSourceHelper.PixelColor(item.Key);
                 var dist = CalculateColorDistance(pixelColor, backgroundColorPixel, true);
                 if (dist > topDistance)
                 {
                     topDistance = dist;
-                    colorHex = pixelColor;
+                    foregroundColor = pixelColor;
                 }
             }
-            return new Tuple<BitmapSourceHelper.PixelColor, BitmapSourceHelper.PixelColor>(colorHex, backgroundColorPixel);
+            return new Tuple<BitmapSourceHelper.PixelColor, BitmapSourceHelper.PixelColor>(foregroundColor, backgroundColorPixel);
         }
         public static Tuple<BitmapSourceHelper.PixelColor, BitmapSourceHelper.PixelColor> GetColors2(BitmapSourceHelper.PixelColor[,] pca, int absoluteColorVariation)
         {
             var histogram = GetColorHistogram(pca).OrderByDescending(v => v.Value);
             var backgroundColorHex = histogram.First().Key;
             var backgroundColorPixel = new BitmapSourceHelper.PixelColor(backgroundColorHex);
-            var colorHex = new BitmapSourceHelper.PixelColor();
+            var foregroundColor = new BitmapSourceHelper.PixelColor();
             var colorDistanceDictionary = new Dictionary<string, Tuple<int, double>>();
             foreach (var item in histogram)
             {
@@ -717,10 +713,10 @@ namespace EyeBro
                 if (data.Value.Item1 > topCount)
                 {
                     topCount = data.Value.Item1;
-                    colorHex = new BitmapSourceHelper.PixelColor(data.Key);
+                    foregroundColor = new BitmapSourceHelper.PixelColor(data.Key);
                 }
             }
-            return new Tuple<BitmapSourceHelper.PixelColor, BitmapSourceHelper.PixelColor>(colorHex, backgroundColorPixel);
+            return new Tuple<BitmapSourceHelper.PixelColor, BitmapSourceHelper.PixelColor>(foregroundColor, backgroundColorPixel);
         }
         public static Tuple<BitmapSourceHelper.PixelColor, BitmapSourceHelper.PixelColor> GetColors3(BitmapSourceHelper.PixelColor[,] pca, int absoluteColorVariation)
         {
@@ -729,7 +725,7 @@ namespace EyeBro
             var histogram = GetColorHistogram(pca).OrderByDescending(v => v.Value);
             var backgroundColorHex = histogram.First().Key;
             var backgroundColorPixel = new BitmapSourceHelper.PixelColor(backgroundColorHex);
-            var colorHex = new BitmapSourceHelper.PixelColor();
+            var foregroundColor = new BitmapSourceHelper.PixelColor();
             var colorDistanceDictionary = new Dictionary<string, Tuple<int, double>>();
             // Colors must cover more than pixelCount / 100 pixels, using integer division, to be
             // considered. Example: for 1000 pixels, a color needs at least 11.
@@ -749,10 +745,10 @@ namespace EyeBro
                 if (data.Value.Item1 > topCount)
                 {
                     topCount = data.Value.Item1;
-                    colorHex = new BitmapSourceHelper.PixelColor(data.Key);
+                    foregroundColor = new BitmapSourceHelper.PixelColor(data.Key);
                 }
             }
-            return new Tuple<BitmapSourceHelper.PixelColor, BitmapSourceHelper.PixelColor>(colorHex, backgroundColorPixel);
+            return new Tuple<BitmapSourceHelper.PixelColor, BitmapSourceHelper.PixelColor>(foregroundColor, backgroundColorPixel);
         }
 
         /// <summary>
@@ -761,15 +757,15 @@ namespace EyeBro
         /// </summary>
         private static double CalculateColorDistance(BitmapSourceHelper.PixelColor colorPixel, BitmapSourceHelper.PixelColor backgroundColor, bool ignoreAlpha)
         {
-            var hypothenuse = 0.0;
+            var distance = 0.0;
             if (ignoreAlpha)
             {
                 var red = Math.Abs(colorPixel.Red - backgroundColor.Red);
                 var green = Math.Abs(colorPixel.Green - backgroundColor.Green);
                 var blue = Math.Abs(colorPixel.Blue - backgroundColor.Blue);
-                hypothenuse = red + green + blue;
+                distance = red + green + blue;
             }
-            return hypothenuse;
+            return distance;
         }
 
         /// <summary>
