@@ -16,9 +16,9 @@ namespace EyeBro
         /// This colours only the 5-pixel frame of TheBorder; the window background in brdBackground
         /// is not touched.
         /// </summary>
-        public void SetColor(Brush background)
+        public void SetColor(Brush brush)
         {
-            TheBorder.BorderBrush = background;
+            TheBorder.BorderBrush = brush;
             TheBorder.IsEnabled = true;
         }
 
